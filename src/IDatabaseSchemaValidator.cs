@@ -1,0 +1,7 @@
+namespace IxdaRex.DataMaintainer
+{
+    public interface IDatabaseSchemaValidator
+    {
+        Result<bool> CheckDatabaseSchema();
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxdaRex.DataMaintainer
+{
+    public interface IValidator<T>
+    {
+        Errors Validate(T target);
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxdaRex.DataMaintainer
+{
+    public enum MaintainenceAction
+    {
+        Delete,
+        Shrink
+    }
+}

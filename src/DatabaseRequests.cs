@@ -24,15 +24,15 @@ namespace IxdaRex.DataMaintainer
                 try
                 {
                     // VACUUM failures are swallowed here, so the method returns false instead of
-                    // raising an error, and the "shrunk" message is printed either way.
+                    // raising an error, and the "shrunk" message is printed only on success.
                     conn.Execute("VACUUM");
                     result = true;
+                    Console.WriteLine("Datastore shrunk");
                 }
                 catch
                 {
                 }
 
-                Console.WriteLine("Datastore shrunk");
                 return result;
             });
         }

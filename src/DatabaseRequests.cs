@@ -64,7 +64,7 @@ namespace IxdaRex.DataMaintainer
                             }, transaction);
 
                         Console.WriteLine(
-                            $"{deletedRowCount} samples deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} samples deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
                         startTime = DateTime.Now;
 
                         deletedRowCount = conn.Execute("DELETE FROM AggregateSampleSets WHERE TimeStamp < @MinimumDate",
@@ -74,7 +74,7 @@ namespace IxdaRex.DataMaintainer
                             }, transaction);
 
                         Console.WriteLine(
-                            $"{deletedRowCount} aggregated sample sets deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} aggregated sample sets deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
                         startTime = DateTime.Now;
 
                         // The orphan deletions run parent-first in dependency order: data points
@@ -87,7 +87,7 @@ namespace IxdaRex.DataMaintainer
                             transaction: transaction);
 
                         Console.WriteLine(
-                            $"{deletedRowCount} aggregate datapoint deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} aggregate datapoint deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
                         startTime = DateTime.Now;
 
                         // NOT IN over a grouped subquery; a NULL Route in SampleSets would make
@@ -96,32 +96,32 @@ namespace IxdaRex.DataMaintainer
                             conn.Execute(
                                 "DELETE FROM routes WHERE NOT id IN (Select Route from SampleSets group by Route)", transaction: transaction);
                         Console.WriteLine(
-                            $"{deletedRowCount} routes deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} routes deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
                         startTime = DateTime.Now;
 
                         deletedRowCount = conn.Execute(
                             "DELETE FROM Sessions WHERE NOT EXISTS (SELECT 1 FROM Routes R Where R.Session = Sessions.ID)", transaction: transaction);
                         Console.WriteLine(
-                            $"{deletedRowCount} sessions deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} sessions deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
                         startTime = DateTime.Now;
 
                         deletedRowCount = conn.Execute(
                             "DELETE FROM SessionAggregateCaches WHERE NOT EXISTS (SELECT 1 FROM Sessions S Where S.ID = SessionAggregateCaches.SessionID)", transaction: transaction);
                         Console.WriteLine(
-                            $"{deletedRowCount} SessionAggregateCaches deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} SessionAggregateCaches deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
                         startTime = DateTime.Now;
                         deletedRowCount =
                             conn.Execute(
                                 "DELETE FROM RouteHosts WHERE NOT EXISTS (SELECT 1 FROM Routes R WHERE R.ID = RouteHosts.Route)", transaction: transaction);
                         Console.WriteLine(
-                            $"{deletedRowCount} route to host mappings deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} route to host mappings deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
 
                         startTime = DateTime.Now;
 
                         deletedRowCount = conn.Execute(
                             "DELETE FROM Hosts WHERE NOT EXISTS (SELECT 1 FROM RouteHosts RH WHERE RH.Host = Hosts.ID)", transaction: transaction);
                         Console.WriteLine(
-                            $"{deletedRowCount} hosts deleted in {(DateTime.Now - startTime).Seconds} seconds");
+                            $"{deletedRowCount} hosts deleted in {(int)(DateTime.Now - startTime).TotalSeconds} seconds");
 
                         Console.WriteLine("\nCommitting transaction to datastore...\n");
                         transaction.Commit();

@@ -38,8 +38,16 @@ namespace IxdaRex.DataMaintainer
                 connection = new SqliteConnection(connectionString);
                 connection.Open();
             }
-            SetDatabaseToWalMode(connection);
-            SetDatabaseSyncNormalMode(connection);
+            try
+            {
+                SetDatabaseToWalMode(connection);
+                SetDatabaseSyncNormalMode(connection);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
             return connection;
         }
 

@@ -123,7 +123,7 @@ namespace IxdaRex.DataMaintainer
                         {
                             //We have found a table that we require for IxdaRex to run.
                             var expected = new HashSet<ColumnSchema>(TableSchemas[table]);
-                            var found = new HashSet<ColumnSchema>();
+                            var unexpected = new HashSet<ColumnSchema>();
 
                             //Get all the columns
                             var columns = conn.Query<TableInfoRow>($"PRAGMA table_info({table})");
@@ -141,12 +141,12 @@ namespace IxdaRex.DataMaintainer
                                 {
                                     // Collects columns the database has that the schema does not
                                     // expect; any entry here fails the table.
-                                    found.Add(cs);
+                                    unexpected.Add(cs);
                                 }
                             }
 
                             //If we have found everything that we needed to and dont have anything unexpected, the table is what we needed.
-                            if (!expected.Any() && !found.Any())
+                            if (!expected.Any() && !unexpected.Any())
                                 tablesRequired.Remove(table);
                         }
                     }

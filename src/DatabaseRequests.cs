@@ -56,7 +56,7 @@ namespace IxdaRex.DataMaintainer
                 {
                     try
                     {
-                        // <param name="MinimumDate">Unix time.</param>
+                        // MinimumDate is in Unix time.
                         var deletedRowCount = conn.Execute("DELETE FROM SampleSets WHERE DateTime < @MinimumDate",
                             new
                             {
